@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using AAW2Pipeline.Accessories;
 using AAW2Pipeline.Moves;
+using AAW2Pipeline.PackedSprites;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Tests
@@ -102,6 +105,50 @@ namespace Tests
             Assert.Equal("Models/hat", hat.ModelPath);
             Assert.Null(accessories["belt"].Value.AccessoryObjectType);
             Assert.Null(accessories["missing"]);
+        }
+
+        [Fact]
+        public void LoadsPackedSpritesWithTheirAtlas()
+        {
+            byte[] pixels = Host.RandomBytes(4 * 2 * 4, 1);
+            PackedSpritesTexture packed = Host.Load<PackedSpritesTexture>(writer =>
+            {
+                writer.Write(2);
+                writer.Write("framed");
+                foreach (int value in new[] { 1, 2, 3, 4 })
+                    writer.Write(value);
+                writer.Write(true);
+                foreach (int value in new[] { 5, 6, 7, 8 })
+                    writer.Write(value);
+                writer.Write("plain");
+                foreach (int value in new[] { 0, 0, 4, 2 })
+                    writer.Write(value);
+                writer.Write(false);
+
+                writer.Write((int)SurfaceFormat.Color);
+                writer.Write(4);
+                writer.Write(2);
+                writer.Write(1);
+                writer.Write(pixels.Length);
+                writer.Write(pixels);
+            }, "AAW2Pipeline.PackedSprites.PackedSpriteReader, AAW2Pipeline",
+               "Microsoft.Xna.Framework.Content.Texture2DReader, Microsoft.Xna.Framework.Graphics, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553");
+
+            List<PackedSprite> sprites = packed.Sprites;
+            Assert.Equal(new[] { "framed", "plain" }, sprites.ConvertAll(sprite => sprite.Name));
+            Assert.Equal(new Rectangle(1, 2, 3, 4), sprites[0].PackedFrame);
+            Assert.Equal(new Rectangle(5, 6, 7, 8), sprites[0].OriginalFrame);
+            Assert.Equal(new Rectangle(0, 0, 4, 2), sprites[1].PackedFrame);
+            Assert.Null(sprites[1].OriginalFrame);
+            Texture2D atlas = packed.TextureAtlas;
+            Assert.Equal((4, 2), (atlas.Width, atlas.Height));
+            byte[] data = new byte[pixels.Length];
+            atlas.GetData(data);
+            Assert.Equal(pixels, data);
+
+            packed.Dispose();
+            Assert.Empty(sprites);
+            Assert.True(atlas.IsDisposed);
         }
     }
 }
