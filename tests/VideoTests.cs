@@ -100,19 +100,20 @@ namespace Tests
             player.Play();
             At(4.0);
             At(4.5);
-            Assert.Equal(2, player.CurrentFrame);
             At(5.0);
+            Assert.Same(frames[3], player.GetCurrentFrame());
+            At(5.5);
             Assert.Equal(0, player.CurrentFrame);
             Assert.Equal(TimeSpan.Zero, player.CurrentPosition);
             Assert.True(player.IsPlaying);
 
             player.Loop = false;
-            At(5.5);
             At(6.0);
             At(6.5);
+            At(7.0);
             Assert.Equal(3, player.CurrentFrame);
             Assert.False(player.IsPlaying);
-            At(7.0);
+            At(7.5);
             Assert.Equal(new[] { video }, ended);
 
             player.Dispose();

@@ -135,9 +135,9 @@ namespace AlreLin.Video
                 CurrentFrame++;
                 CurrentPosition += TimeSpan.FromSeconds(framelapse); ;
 
-                // Playback ends, or loops, once the index reaches the last frame, so frame
-                // FrameCount - 1 is stepped onto and left in the same update.
-                if (CurrentFrame >= Video.FrameCount - 1)
+                // Playback ends once the index reaches the last frame, which then stays current;
+                // a loop wraps only after the last frame has been shown for its frame length.
+                if (CurrentFrame >= Video.FrameCount - (Loop ? 0 : 1))
                 {
                     if (Loop)
                     {
@@ -146,6 +146,7 @@ namespace AlreLin.Video
                     }
                     else
                     {
+                        CurrentFrame = Video.FrameCount - 1;
                         IsPlaying = false;
                         VideoEnded?.Invoke(Video);
                     }
