@@ -41,7 +41,7 @@ namespace AlreLin.Video
             int width = input.ReadInt32();
             int height = input.ReadInt32();
             double runtimeInMilliseconds = input.ReadDouble();
-            int verbose = input.ReadInt32();
+            int bytesPerFrame = input.ReadInt32();
 
             //Read textures
             Dictionary<int, Texture2D> FrameBuffer = new Dictionary<int, Texture2D>();
@@ -53,9 +53,9 @@ namespace AlreLin.Video
             {
                 // Each frame's byte length picks the block-compressed format: a payload smaller
                 // than width * height bytes is taken as Dxt1, otherwise Dxt5.
-                Texture2D frame = new Texture2D(device, width, height, false, (verbose < width * height) ? SurfaceFormat.Dxt1 : SurfaceFormat.Dxt5);
+                Texture2D frame = new Texture2D(device, width, height, false, (bytesPerFrame < width * height) ? SurfaceFormat.Dxt1 : SurfaceFormat.Dxt5);
 
-                byte[] data = input.ReadBytes(verbose);
+                byte[] data = input.ReadBytes(bytesPerFrame);
 
                 frame.SetData(data);
 

@@ -129,10 +129,10 @@ namespace AAW2Pipeline.PackedSprites
             object texture2DReader = Activator.CreateInstance(type);
             // The framework's texture reader is not public, so its protected Read(ContentReader,
             // Texture2D) is found through reflection and then called on the same stream.
-            System.Reflection.MethodInfo m = type.GetMethod("Read", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new Type[] { typeof(ContentReader), typeof(Texture2D) }, null);
+            System.Reflection.MethodInfo readMethod = type.GetMethod("Read", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new Type[] { typeof(ContentReader), typeof(Texture2D) }, null);
             // Passing null as the existing texture makes the reader create a new Texture2D from
             // the bytes that follow the sprite data.
-            textureAtlas = m.Invoke(texture2DReader, new object[] { input, null }) as Texture2D;
+            textureAtlas = readMethod.Invoke(texture2DReader, new object[] { input, null }) as Texture2D;
 
             return new PackedSpritesTexture(sprites, textureAtlas);
         }
