@@ -133,7 +133,7 @@ namespace AlreLin.Video
                 lastFrameTime = gameTime.TotalGameTime.TotalSeconds;
 
                 CurrentFrame++;
-                CurrentPosition += TimeSpan.FromSeconds(framelapse); ;
+                CurrentPosition += TimeSpan.FromSeconds(framelapse);
 
                 // Playback ends once the index reaches the last frame, which then stays current;
                 // a loop wraps only after the last frame has been shown for its frame length.
@@ -142,7 +142,7 @@ namespace AlreLin.Video
                     if (Loop)
                     {
                         CurrentFrame = 0;
-                        CurrentPosition = TimeSpan.FromSeconds(0);
+                        CurrentPosition = TimeSpan.Zero;
                     }
                     else
                     {
@@ -168,7 +168,7 @@ namespace AlreLin.Video
         {
             IsPlaying = false;
             CurrentFrame = 0;
-            CurrentPosition = TimeSpan.FromSeconds(0);
+            CurrentPosition = TimeSpan.Zero;
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace AlreLin.Video
         public void Restart()
         {
             CurrentFrame = 0;
-            CurrentPosition = TimeSpan.FromSeconds(0);
+            CurrentPosition = TimeSpan.Zero;
         }
 
         public Texture2D GetCurrentFrame()
